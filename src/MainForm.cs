@@ -101,9 +101,10 @@ namespace WMConnectionRegistryModifier
                         // 3G のチェック
                         if (!flag3g)
                         {
-                            // The match is exact. The 3G name begins with the PHS name, so a
-                            // prefix test would count the 3G key as both.
-                            if (strSubKeyNames[i] == conn3gStr)
+                            // The whole name must match, in any case, as registry key names do.
+                            // The 3G name begins with the PHS name, so a prefix test would count
+                            // the 3G key as both.
+                            if (string.Compare(strSubKeyNames[i], conn3gStr, true) == 0)
                             {
                                 flag3g = true;
                                 // 3Gが Enableか チェック
@@ -119,7 +120,7 @@ namespace WMConnectionRegistryModifier
                         // PHS のチェック
                         if (!flagPHS)
                         {
-                            if (strSubKeyNames[i] == connPHSStr)
+                            if (string.Compare(strSubKeyNames[i], connPHSStr, true) == 0)
                             {
                                 flagPHS = true;
                                 // PHSが Enableか チェック
