@@ -92,31 +92,19 @@ public class MainFormTests
         form.Close();
     }
 
-    [Fact]
-    public void SwitchTo3gEnablesOnly3g()
+    [Theory]
+    [InlineData("btn3g", conn3gStr, connPHSStr)]
+    [InlineData("btnPHS", connPHSStr, conn3gStr)]
+    public void SwitchEnablesOnlyTheChosenProfile(string buttonName, string chosen, string other)
     {
-        Seed(conn3gStr, 0, connPHSStr, 1, otherStr, 1);
+        Seed(chosen, 0, other, 1, otherStr, 1);
         MainForm form = ShowForm();
 
-        Assert.True(ClickAndCloseNotice(form, "btn3g"));
-        Assert.Equal(1, Enabled(conn3gStr));
-        Assert.Equal(0, Enabled(connPHSStr));
+        Assert.True(ClickAndCloseNotice(form, buttonName));
+        Assert.Equal(1, Enabled(chosen));
+        Assert.Equal(0, Enabled(other));
         Assert.Equal(0, Enabled(otherStr));
-        Assert.True(Find(form, "btn3g").Focused);
-        form.Close();
-    }
-
-    [Fact]
-    public void SwitchToPHSEnablesOnlyPHS()
-    {
-        Seed(conn3gStr, 1, connPHSStr, 0, otherStr, 1);
-        MainForm form = ShowForm();
-
-        Assert.True(ClickAndCloseNotice(form, "btnPHS"));
-        Assert.Equal(0, Enabled(conn3gStr));
-        Assert.Equal(1, Enabled(connPHSStr));
-        Assert.Equal(0, Enabled(otherStr));
-        Assert.True(Find(form, "btnPHS").Focused);
+        Assert.True(Find(form, buttonName).Focused);
         form.Close();
     }
 

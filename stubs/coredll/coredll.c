@@ -33,7 +33,7 @@ int GetWindowLong(void *hWnd, int nIndex)
 int SetWindowLong(void *hWnd, int nIndex, int dwNewLong)
 {
     int i = find(hWnd, nIndex);
-    int previous = GetWindowLong(hWnd, nIndex);
+    int previous = i < count ? longs[i].value : 0;
     if (i == MAX_LONGS) return previous;
     if (i == count) count++;
     longs[i].hWnd = hWnd;
