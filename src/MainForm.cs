@@ -183,6 +183,7 @@ namespace WMConnectionRegistryModifier
                     subKey.SetValue(valueName, 0, RegistryValueKind.DWord);
                     subKey.Close();
                 }
+                connSubKey.Close();
 
 
                 // 3Gを Enableにする
@@ -197,8 +198,10 @@ namespace WMConnectionRegistryModifier
 
                 MessageBox.Show(WMConnectionRegistryModifier.Strings.Noti3G);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A connection that cannot be opened or written stops the switch: say why.
+                MessageBox.Show(ex.Message);
             }
             // Refreshes the buttons whether or not the write succeeded.
             SetButtonStates();
@@ -218,6 +221,7 @@ namespace WMConnectionRegistryModifier
                     subKey.SetValue(valueName, 0, RegistryValueKind.DWord);
                     subKey.Close();
                 }
+                connSubKey.Close();
 
                 // PHS Enableを指定する
                 RegistryKey subPHS = Registry.LocalMachine.OpenSubKey(connSubKeyStr + connPHSStr, true);
@@ -229,8 +233,10 @@ namespace WMConnectionRegistryModifier
 
                 MessageBox.Show(WMConnectionRegistryModifier.Strings.NotiPHS);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A connection that cannot be opened or written stops the switch: say why.
+                MessageBox.Show(ex.Message);
             }
             SetButtonStates();
         }

@@ -105,6 +105,14 @@ public class MainFormTests
         Assert.Equal(0, Enabled(other));
         Assert.Equal(0, Enabled(otherStr));
         Assert.True(Find(form, buttonName).Focused);
+
+        // A connection that Mono lists but cannot open (its folder is not in lower case) stops the switch with a message.
+        string unopenable = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"),
+            "LocalMachine", "comm", "connmgr", "providers", "{7c4b7a38-5ff7-4bc1-80f6-5da7870bb1aa}", "connections", "Unopenable");
+        Directory.CreateDirectory(unopenable);
+        bool messageShown = ClickAndCloseNotice(form, buttonName);
+        Directory.Delete(unopenable);
+        Assert.True(messageShown);
         form.Close();
     }
 
