@@ -63,7 +63,7 @@ namespace WMConnectionRegistryModifier
             int wndLong = GetWindowLong(hWnd, GWL_STYLE);
             // OR keeps the button's existing style bits and adds BS_MULTILINE, so the label can
             // wrap onto several lines.
-            SetWindowLong(hWnd, GWL_STYLE, (int)wndLong | BS_MULTILINE);
+            SetWindowLong(hWnd, GWL_STYLE, wndLong | BS_MULTILINE);
             this.btnCPL.Text = WMConnectionRegistryModifier.Strings.BtnCPL;
             this.btnClose.Text = WMConnectionRegistryModifier.Strings.BtnClose;
 
