@@ -283,7 +283,7 @@ namespace WMConnectionRegistryModifier
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager _resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.lblSelect = new System.Windows.Forms.Label();
             this.btn3g = new System.Windows.Forms.Button();
             this.btnPHS = new System.Windows.Forms.Button();
@@ -293,33 +293,33 @@ namespace WMConnectionRegistryModifier
             // 
             // lblSelect
             // 
-            _resources.ApplyResources(this.lblSelect, "lblSelect");
+            resources.ApplyResources(this.lblSelect, "lblSelect");
             this.lblSelect.Name = "lblSelect";
             // 
             // btn3g
             // 
-            _resources.ApplyResources(this.btn3g, "btn3g");
+            resources.ApplyResources(this.btn3g, "btn3g");
             this.btn3g.BackColor = System.Drawing.Color.White;
             this.btn3g.Name = "btn3g";
             this.btn3g.Click += new System.EventHandler(this.btn3g_Click);
             // 
             // btnPHS
             // 
-            _resources.ApplyResources(this.btnPHS, "btnPHS");
+            resources.ApplyResources(this.btnPHS, "btnPHS");
             this.btnPHS.BackColor = System.Drawing.Color.White;
             this.btnPHS.Name = "btnPHS";
             this.btnPHS.Click += new System.EventHandler(this.btnPHS_Click);
             // 
             // btnCPL
             // 
-            _resources.ApplyResources(this.btnCPL, "btnCPL");
+            resources.ApplyResources(this.btnCPL, "btnCPL");
             this.btnCPL.BackColor = System.Drawing.Color.Gainsboro;
             this.btnCPL.Name = "btnCPL";
             this.btnCPL.Click += new System.EventHandler(this.btnCPL_Click);
             // 
             // btnClose
             // 
-            _resources.ApplyResources(this.btnClose, "btnClose");
+            resources.ApplyResources(this.btnClose, "btnClose");
             this.btnClose.BackColor = System.Drawing.Color.Gray;
             this.btnClose.ForeColor = System.Drawing.Color.White;
             this.btnClose.Name = "btnClose";
@@ -329,7 +329,7 @@ namespace WMConnectionRegistryModifier
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
-            _resources.ApplyResources(this, "$this");
+            resources.ApplyResources(this, "$this");
             this.BackColor = System.Drawing.Color.DarkGray;
             this.Controls.Add(this.btnClose);
             this.Controls.Add(this.btnCPL);
